@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Uruchamia Xvfb, MariaDB (baza kloss), FTP (pyftpdlib) i SMTP (aiosmtpd) na 127.0.0.1,
+# potem polecenie z argumentów (z DISPLAY, MONO_IOMAP=all, LC_ALL=sv_SE.UTF-8) i zatrzymuje serwery.
+set -eu
+ip link set lo up 2>/dev/null || true
+T=$(mktemp -d /tmp/cv_call.XXXXXX)
+trap 'kill $(jobs -p) 2>/dev/null; wait 2>/dev/null' EXIT
+Xvfb :77 -nolisten tcp >/dev/null 2>&1 &
+mkdir -p "$T/db" "$T/ftp/main_fol/files" "$T/mail"
+mariadb-install-db --datadir="$T/db" --user=root --auth-root-authentication-method=normal >/dev/null 2>&1
+mariadbd --datadir="$T/db" --socket="$T/my.sock" --pid-file="$T/my.pid" --bind-address=127.0.0.1 --port=3306 --user=root >"$T/db.log" 2>&1 &
+/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 21 -u stirlitz -P szpion -d "$T/ftp" -w >"$T/ftp.log" 2>&1 &
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$T/mail" >"$T/smtp.log" 2>&1 &
+for i in $(seq 60); do [ -S "$T/my.sock" ] && nc -z 127.0.0.1 21 && nc -z 127.0.0.1 2525 && break; sleep 1; done
+mariadb -S "$T/my.sock" -u root <<SQL
+CREATE DATABASE kloss;
+CREATE USER 'stirlitz'@'%' IDENTIFIED BY 'szpion';
+CREATE USER 'stirlitz'@'localhost' IDENTIFIED BY 'szpion';
+GRANT ALL ON kloss.* TO 'stirlitz'@'%';
+GRANT ALL ON kloss.* TO 'stirlitz'@'localhost';
+SQL
+mariadb -S "$T/my.sock" -u root kloss < src/CV_CALL/SFK_oddzialy.sql
+export DISPLAY=:77 MONO_IOMAP=all LC_ALL=sv_SE.UTF-8 CV_FTP_DIR="$T/ftp" CV_MAILDIR="$T/mail"
+"$@"

@@ -1,11 +1,13 @@
 #!/usr/bin/env bash
-# Uruchamia Xvfb, MariaDB (baza kloss), FTP (pyftpdlib) i SMTP (aiosmtpd) na 127.0.0.1,
+# Uruchamia Xvfb z openbox, MariaDB (baza kloss), FTP (pyftpdlib) i SMTP (aiosmtpd) na 127.0.0.1,
 # potem polecenie z argumentów (z DISPLAY, MONO_IOMAP=all, LC_ALL=sv_SE.UTF-8) i zatrzymuje serwery.
 set -eu
 ip link set lo up 2>/dev/null || true
 T=$(mktemp -d /tmp/cv_call.XXXXXX)
 trap 'kill $(jobs -p) 2>/dev/null; wait 2>/dev/null' EXIT
 Xvfb :77 -nolisten tcp >/dev/null 2>&1 &
+# menedżer okien: bez niego okna nie są aktywowane (Form.Activated)
+(sleep 1; DISPLAY=:77 exec openbox >/dev/null 2>&1) &
 mkdir -p "$T/db" "$T/ftp/main_fol/files" "$T/mail"
 mariadb-install-db --datadir="$T/db" --user=root --auth-root-authentication-method=normal >/dev/null 2>&1
 mariadbd --datadir="$T/db" --socket="$T/my.sock" --pid-file="$T/my.pid" --bind-address=127.0.0.1 --port=3306 --user=root >"$T/db.log" 2>&1 &

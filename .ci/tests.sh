@@ -6,7 +6,7 @@ cd "$(dirname "$0")/.."
 export DEBIAN_FRONTEND=noninteractive
 apt-get update -qq
 apt-get install -y -qq mono-complete libmono-sqlite4.0-cil mariadb-server python3-pyftpdlib python3-aiosmtpd \
-  xvfb netcat-openbsd iproute2 util-linux >/dev/null
+  xvfb openbox netcat-openbsd iproute2 util-linux >/dev/null
 # nazwa serwera z danych licencyjnych (czytaj_user) wskazuje na tę maszynę
 grep -q ' default-server.example' /etc/hosts || echo '127.0.0.1 default-server.example' >> /etc/hosts
 dotnet build tests/CV_CALL.Tests -c Release -nologo -v q

@@ -109,6 +109,43 @@ namespace CV_CALL.Tests
             });
         }
 
+        // Moduł SMS za sprawdzeniem licencji (komunikat o jej braku odebrany), z tym, co dałby mu
+        // plik licencyjny: wartości wbudowane czytaj_user, dane FTP, telefony i bramka w cb_telefon
+        // ułożone jak w konstruktorze.
+        public static CV_SMS.Form_main ModulSMS()
+        {
+            DataTable t_par;
+            using (Form_start fs = new Form_start("1.08")) t_par = Pole<DataTable>(fs, "t_par");
+            CV_SMS.Form_main f;
+            using (new Komunikaty()) f = new CV_SMS.Form_main("1.08", t_par);
+            string[] u = Moje_funkcje.czytaj_user("cv_sms.ssz");
+            Ustaw(f, "user", u);
+            Ustaw(f, "glob_host", u[10]);
+            Ustaw(f, "glob_fol", u[11]);
+            Ustaw(f, "glob_usr", u[12]);
+            Ustaw(f, "glob_pwd", u[13]);
+            Ustaw(f, "czy_close", false);
+            DataTable tel = Pole<DataTable>(f, "tb_telefon");
+            tel.Columns.Add("imei");
+            tel.Columns.Add("opis");
+            tel.Rows.Add(f.br_name, t_par.Rows[0]["br_nadawca"]);
+            for (int i = 0; i < 5; i++) tel.Rows.Add(u[16 + 4 * i], u[17 + 4 * i]);
+            ComboBox cb = Pole<ComboBox>(f, "cb_telefon");
+            cb.DataSource = tel;
+            cb.ValueMember = "imei";
+            cb.DisplayMember = "opis";
+            f.GetType().GetMethod("test_stopka", WSZYSTKO).Invoke(f, null);
+            f.Show();
+            return f;
+        }
+
+        public static DataTable Lista(string plik)
+        {
+            DataSet ds = new DataSet();
+            ds.ReadXml(plik);
+            return ds.Tables.Count == 0 ? new DataTable() : ds.Tables[0];
+        }
+
         public static string Tekst(Control c)
         {
             return c.Text.Replace("\r", "");
@@ -121,14 +158,22 @@ namespace CV_CALL.Tests
         public List<string> Teksty = new List<string>();
         private System.Windows.Forms.Timer zegar = new System.Windows.Forms.Timer();
 
-        public Komunikaty(params DialogResult[] odpowiedzi)
+        // okno: akcja testu na pierwszym pokazanym oknie dialogowym programu (ShowDialog)
+        public Komunikaty(params DialogResult[] odpowiedzi) : this(null, odpowiedzi) { }
+
+        public Komunikaty(Action<Form> okno, params DialogResult[] odpowiedzi)
         {
             zegar.Interval = 20;
             zegar.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (f.GetType().Name != "MessageBoxForm" || !f.Visible) continue;
+                    if (!f.Visible || !f.Modal) continue;
+                    if (f.GetType().Name != "MessageBoxForm")
+                    {
+                        if (okno != null) { Action<Form> a = okno; okno = null; a(f); }
+                        continue;
+                    }
                     Teksty.Add(Pomoc.Pole<string>(f, "msgbox_text"));
                     f.DialogResult = Teksty.Count <= odpowiedzi.Length ? odpowiedzi[Teksty.Count - 1] : DialogResult.OK;
                 }

@@ -216,9 +216,9 @@ namespace CV_SMS
             t_sms = t_s; t_par = t_p; akt_dl = dl_akt;
             lista_rb = new RadioButton[] { this.rb1, this.rb2, this.rb3, this.rb4 };
 
-            // The loop stops one entry before the end. It disables and unchecks rb1 to rb3, and
-            // leaves rb4 as the designer set it.
-            for (int x = 0; x < (lista_rb.Length-1); x++)
+            // Every action starts disabled and unchecked; each is enabled below only when its
+            // container exists.
+            for (int x = 0; x < lista_rb.Length; x++)
             {
                 lista_rb[x].Enabled = false; lista_rb[x].Checked = false;
             }
@@ -254,6 +254,11 @@ namespace CV_SMS
             if (System.IO.File.Exists(pth_SRV + @"\SRV.DBC"))
             {
                 this.rb3.Enabled = true;
+            }
+
+            if (System.IO.File.Exists(pth_SPS + @"\SPS.DBC"))
+            {
+                this.rb4.Enabled = true;
             }
 
         }

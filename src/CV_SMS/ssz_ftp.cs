@@ -181,8 +181,8 @@ namespace CV_SMS
         while (readCount > 0)
         {
           outputStream.Write(buffer, 0, readCount);
-          readCount = respStream.Read(buffer, 0, bufferSize);
           jj = jj + readCount;
+          readCount = respStream.Read(buffer, 0, bufferSize);
         }
 
         outputStream.Close();

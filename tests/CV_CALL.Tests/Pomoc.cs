@@ -156,6 +156,7 @@ namespace CV_CALL.Tests
     class Komunikaty : IDisposable
     {
         public List<string> Teksty = new List<string>();
+        public List<string> Tytuly = new List<string>();
         private System.Windows.Forms.Timer zegar = new System.Windows.Forms.Timer();
 
         // okno: akcja testu na pierwszym pokazanym oknie dialogowym programu (ShowDialog)
@@ -171,10 +172,12 @@ namespace CV_CALL.Tests
                     if (!f.Visible || !f.Modal) continue;
                     if (f.GetType().Name != "MessageBoxForm")
                     {
-                        if (okno != null) { Action<Form> a = okno; okno = null; a(f); }
+                        // poza obsługą zegara, żeby zegar odpowiadał na komunikaty z akcji
+                        if (okno != null) { f.BeginInvoke(okno, f); okno = null; }
                         continue;
                     }
                     Teksty.Add(Pomoc.Pole<string>(f, "msgbox_text"));
+                    Tytuly.Add(f.Text);
                     f.DialogResult = Teksty.Count <= odpowiedzi.Length ? odpowiedzi[Teksty.Count - 1] : DialogResult.OK;
                 }
             };

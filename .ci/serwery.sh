@@ -8,10 +8,10 @@ trap 'kill $(jobs -p) 2>/dev/null; wait 2>/dev/null' EXIT
 Xvfb :77 -nolisten tcp >/dev/null 2>&1 &
 # menedżer okien: bez niego okna nie są aktywowane (Form.Activated)
 (sleep 1; DISPLAY=:77 exec openbox >/dev/null 2>&1) &
-mkdir -p "$T/db" "$T/ftp/main_fol/files" "$T/mail"
+mkdir -p "$T/db" "$T/ftp/main_fol/files"
 mariadb-install-db --datadir="$T/db" --user=root --auth-root-authentication-method=normal >/dev/null 2>&1
 mariadbd --datadir="$T/db" --socket="$T/my.sock" --pid-file="$T/my.pid" --bind-address=127.0.0.1 --port=3306 --user=root >"$T/db.log" 2>&1 &
-/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 21 -u stirlitz -P szpion -d "$T/ftp" -w >"$T/ftp.log" 2>&1 &
+/usr/bin/python3 .ci/ftp_serwer.py 127.0.0.1 21 stirlitz szpion "$T/ftp" >"$T/ftp.log" 2>&1 &
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$T/mail" >"$T/smtp.log" 2>&1 &
 for i in $(seq 60); do [ -S "$T/my.sock" ] && nc -z 127.0.0.1 21 && nc -z 127.0.0.1 2525 && break; sleep 1; done
 mariadb -S "$T/my.sock" -u root <<SQL

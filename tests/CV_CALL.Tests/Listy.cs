@@ -145,6 +145,8 @@ namespace CV_CALL.Tests
             Pomoc.Sql(mgz, "MGZ.DBC", zam, 12, DateTime.Today.AddDays(-2), "10:00", 504, "604000003", teraz.AddHours(-1), dawno, "T");
             Pomoc.Sql(mgz, "MGZ.DBC", zam, 13, DateTime.Today.AddDays(-40), "10:00", 505, "605000004", teraz.AddHours(-1), dawno, "N");
             Form_main f = Pomoc.ModulSMS();
+            using (imp_aut a = new imp_aut(Pomoc.Pole<DataTable>(f, "t_sms"), 0, Pomoc.Pole<DataTable>(f, "t_par")))
+                Assert.Equal(new[] { false, true, false, false }, new[] { "rb1", "rb2", "rb3", "rb4" }.Select(rb => Pomoc.Pole<RadioButton>(a, rb).Enabled));
 
             Assert.Empty(Planowe(f, "rb2", true).Teksty);
             string gotowe = " z dnia: " + DateTime.Today.AddDays(-2).ToShortDateString() + " jest gotowe do realizacji - zapraszamy.";

@@ -15,7 +15,7 @@ dotnet build tests/CV_CALL.Tests -c Release -nologo -v q
 set -o pipefail
 log=$(mktemp)
 rc=0
-unshare -n bash .ci/serwery.sh mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+timeout 1800 unshare -n bash .ci/serwery.sh mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   tests/CV_CALL.Tests/bin/Release/net48/CV_CALL.Tests.dll -parallel none -noshadow 2>&1 | tee "$log" || rc=$?
 sed -nE 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/p' "$log" |
   while read -r t e f s; do echo "$((t - f - s)) passed, $((f + e)) failed"; done

@@ -16,7 +16,7 @@ namespace CV_CALL.Tests
             f.Show();
             try
             {
-                Assert.True(File.ReadAllText("params.xml").Contains("<oddzial2>Oddział nr.2</oddzial2>"));
+                Assert.Contains("<oddzial2>Oddział nr.2</oddzial2>", File.ReadAllText("params.xml"));
                 Assert.Equal("CV_CALL v.1.08 (" + Pomoc.Pole<System.Net.IPAddress>(f, "used_IP") + ")  Oddział nr: 1 (Oddział nr.1)", f.Text);
                 Assert.Equal("Oddział nr.3", Pomoc.Pole<TabPage>(f, "tabPage3").Text);
                 Assert.StartsWith("Kołchoz 'Pobieda' 12345 Stalingrad", Pomoc.Pole<Label>(f, "lab_f").Text);
@@ -44,31 +44,38 @@ namespace CV_CALL.Tests
             Pomoc.Folder();
             Form_start f = new Form_start("1.08");
             f.Show();
-            Pomoc.Wyslij(f, "NUMER[0048601234567]<EOF>");
-            TextBox tb_num = Pomoc.Pole<TextBox>(f, "tb_num");
-            Pomoc.Czekaj(() => tb_num.Text == "601 234 567");
+            try
+            {
+                Pomoc.Wyslij(f, "NUMER[0048601234567]<EOF>");
+                TextBox tb_num = Pomoc.Pole<TextBox>(f, "tb_num");
+                Pomoc.Czekaj(() => tb_num.Text == "601 234 567");
 
-            Pomoc.Klik(f, "bt_stop_Click");
-            Assert.Throws<SocketException>(() => new TcpClient().Connect(Pomoc.Pole<System.Net.IPAddress>(f, "used_IP"), 11000));
-            Pomoc.Klik(f, "bt_start_Click");
-            Pomoc.Wyslij(f, "NUMER[500111222]<EOF>");
-            Pomoc.Czekaj(() => tb_num.Text == "500 111 222");
+                Pomoc.Klik(f, "bt_stop_Click");
+                Assert.Throws<SocketException>(() => new TcpClient().Connect(Pomoc.Pole<System.Net.IPAddress>(f, "used_IP"), 11000));
+                Pomoc.Klik(f, "bt_start_Click");
+                Pomoc.Wyslij(f, "NUMER[500111222]<EOF>");
+                Pomoc.Czekaj(() => tb_num.Text == "500 111 222");
 
-            SplitContainer spc1 = Pomoc.Pole<SplitContainer>(f, "spc1");
-            int po_rozmowie = spc1.SplitterDistance;
-            Pomoc.Klik(f, "lstb_log_Click");
-            Assert.True(spc1.SplitterDistance > po_rozmowie);
-            Pomoc.Klik(f, "bt_zmiana_Click");
-            Assert.Equal(po_rozmowie, spc1.SplitterDistance);
+                SplitContainer spc1 = Pomoc.Pole<SplitContainer>(f, "spc1");
+                int po_rozmowie = spc1.SplitterDistance;
+                Pomoc.Klik(f, "lstb_log_Click");
+                Assert.True(spc1.SplitterDistance > po_rozmowie);
+                Pomoc.Klik(f, "bt_zmiana_Click");
+                Assert.Equal(po_rozmowie, spc1.SplitterDistance);
 
-            Pomoc.Klik(f, "bt_clear_Click");
-            Assert.Equal(0, Pomoc.Pole<ListBox>(f, "lstb_log").Items.Count);
-            Assert.Equal("", tb_num.Text);
-            Assert.Equal("", Pomoc.Pole<RichTextBox>(f, "rtb0").Text);
+                Pomoc.Klik(f, "bt_clear_Click");
+                Assert.Empty(Pomoc.Pole<ListBox>(f, "lstb_log").Items);
+                Assert.Equal("", tb_num.Text);
+                Assert.Equal("", Pomoc.Pole<RichTextBox>(f, "rtb0").Text);
 
-            Pomoc.Klik(f, "bt_end_Click");
-            Assert.True(f.IsDisposed);
-            Assert.Throws<SocketException>(() => new TcpClient().Connect(Pomoc.Pole<System.Net.IPAddress>(f, "used_IP"), 11000));
+                Pomoc.Klik(f, "bt_end_Click");
+                Assert.True(f.IsDisposed);
+                Assert.Throws<SocketException>(() => new TcpClient().Connect(Pomoc.Pole<System.Net.IPAddress>(f, "used_IP"), 11000));
+            }
+            finally
+            {
+                if (!f.IsDisposed) f.Close();
+            }
         }
     }
 }

@@ -102,8 +102,13 @@ namespace CV_CALL.Tests
         {
             SFK_klient_i_wizyty(1);
             Form_start f;
-            string t = Szukaj("601234567", out f);
-            f.Close();
+            string t;
+            using (Komunikaty k = new Komunikaty())
+            {
+                t = Szukaj("601234567", out f);
+                f.Close();
+                Assert.Empty(k.Teksty);
+            }
             Assert.Contains("KONTRAHET: [5]\nEwa Lis ewa@poczta.example 601 234 567\n", t);
             Assert.Contains("GRAFIK WIZYT (ostatnich miesięcy: 2): \n" + dzis.AddDays(-7).ToShortDateString() + " 12:00:00 Strzyżenie, zlecenie: 31\n", t);
             Assert.Contains("ZABIEGI (ostatnich miesięcy: 2): \n" + dzis.AddDays(-7).ToShortDateString() + ", zlecenie: 31, Farbowanie\n- KONIEC", t);
@@ -131,23 +136,33 @@ namespace CV_CALL.Tests
             Oddzial1("INSERT INTO SFK_S_1 (data, godzina, opis, zlecenie, klient) VALUES (@p0, '08:15', 'Manicure', 41, 7), (@p1, '09:15', 'Dawna wizyta', 40, 7)", dzis.AddDays(-1), dzis.AddMonths(-3));
             Oddzial1("INSERT INTO SFK_O_1 (time_rej, zlecenie, klient, nazwa, ilosc, prac_opis) VALUES (@p0, 41, 7, 'Lakier', 2, 'Ola'), (@p1, 40, 7, 'Dawny zabieg', 1, 'Ola')", dzis.AddDays(-1).AddHours(9), dzis.AddMonths(-3));
 
-            Form_start f;
-            Szukaj("601234567", out f);
-            string t1 = Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb1")), t2 = Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb2"));
-            Assert.Equal("Oddział nr: 1\n\nEwa Lis +48601234567\n\nGRAFIK WIZYT (ostatnich miesięcy: 2): \n" + dzis.AddDays(-1).ToShortDateString() + " 08:15:00 Manicure, zlecenie: 41\n"
-                + "ZABIEGI (ostatnich miesięcy: 2): \n" + dzis.AddDays(-1).ToShortDateString() + ", zlecenie: 41, Lakier, ilość: " + 2.00m + ", pracownik: Ola\n- KONIEC", t1.Substring(0, t1.IndexOf(" KONIEC") + 7));
-            Assert.Equal("Oddział nr: 2\n\nNie znaleziono klienta: 601234567", t2);
-
-            // serwer nieosiągalny (złe hasło): komunikat, zakładki bez zmian
-            Pomoc.Ustaw(f, "msq_pass", "zle_haslo");
-            using (Komunikaty k = new Komunikaty())
+            Form_start f = null;
+            try
             {
-                Pomoc.Klik(f, "tb_num_TextChanged");
-                Assert.Equal(new[] { "Brak dostępu do bazy zewnętrznej..." }, k.Teksty);
+                using (Komunikaty k = new Komunikaty())
+                {
+                    Szukaj("601234567", out f);
+                    Assert.Empty(k.Teksty);
+                }
+                string t1 = Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb1")), t2 = Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb2"));
+                Assert.Equal("Oddział nr: 1\n\nEwa Lis +48601234567\n\nGRAFIK WIZYT (ostatnich miesięcy: 2): \n" + dzis.AddDays(-1).ToShortDateString() + " 08:15:00 Manicure, zlecenie: 41\n"
+                    + "ZABIEGI (ostatnich miesięcy: 2): \n" + dzis.AddDays(-1).ToShortDateString() + ", zlecenie: 41, Lakier, ilość: " + 2.00m + ", pracownik: Ola\n- KONIEC", t1.Substring(0, t1.IndexOf(" KONIEC") + 7));
+                Assert.Equal("Oddział nr: 2\n\nNie znaleziono klienta: 601234567", t2);
+
+                // serwer nieosiągalny (złe hasło): komunikat, zakładki bez zmian
+                Pomoc.Ustaw(f, "msq_pass", "zle_haslo");
+                using (Komunikaty k = new Komunikaty())
+                {
+                    Pomoc.Klik(f, "tb_num_TextChanged");
+                    Assert.Equal(new[] { "Brak dostępu do bazy zewnętrznej..." }, k.Teksty);
+                }
+                Assert.Equal(t1, Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb1")));
+                Assert.Equal(t2, Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb2")));
             }
-            Assert.Equal(t1, Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb1")));
-            Assert.Equal(t2, Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb2")));
-            f.Close();
+            finally
+            {
+                if (f != null) f.Close();
+            }
         }
     }
 }

@@ -38,9 +38,9 @@ namespace CV_CALL.Tests
             o.GetType().GetField(nazwa, WSZYSTKO).SetValue(o, wartosc);
         }
 
-        public static void Klik(object o, string metoda)
+        public static void Klik(object o, string metoda, EventArgs e = null)
         {
-            o.GetType().GetMethod(metoda, WSZYSTKO).Invoke(o, new object[] { null, EventArgs.Empty });
+            o.GetType().GetMethod(metoda, WSZYSTKO).Invoke(o, new object[] { null, e ?? EventArgs.Empty });
         }
 
         public static void Czekaj(Func<bool> warunek)

@@ -117,15 +117,10 @@ namespace CV_CALL.Tests
             Pomoc.Klik(f, "bt_end_Click");
             Assert.True(f.IsDisposed);
             f = Pomoc.ModulSMS();
-            MethodKey(f, 'a');
+            Pomoc.Klik(f, "Form_main_KeyPress", new KeyPressEventArgs('a'));
             Assert.False(f.IsDisposed);
-            MethodKey(f, (char)27);
+            Pomoc.Klik(f, "Form_main_KeyPress", new KeyPressEventArgs((char)27));
             Assert.True(f.IsDisposed);
-        }
-
-        static void MethodKey(Form_main f, char c)
-        {
-            f.GetType().GetMethod("Form_main_KeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { f, new KeyPressEventArgs(c) });
         }
 
         [Fact]

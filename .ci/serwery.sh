@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Uruchamia Xvfb z openbox, MariaDB (baza kloss), FTP (pyftpdlib) i SMTP (aiosmtpd) na 127.0.0.1,
-# potem polecenie z argumentów (z DISPLAY, MONO_IOMAP=all, LC_ALL=sv_SE.UTF-8) i zatrzymuje serwery.
+# potem polecenie z argumentów (z DISPLAY, MONO_IOMAP=all) i zatrzymuje serwery.
 set -eu
 ip link set lo up 2>/dev/null || true
 T=$(mktemp -d /tmp/cv_call.XXXXXX)
@@ -23,5 +23,5 @@ CREATE USER 'stirlitz'@'localhost' IDENTIFIED BY 'szpion';
 GRANT ALL ON kloss.* TO 'stirlitz'@'localhost';
 SQL
 mariadb -S "$T/my.sock" -u root kloss < src/CV_CALL/SFK_oddzialy.sql
-export MONO_IOMAP=all LC_ALL=sv_SE.UTF-8 CV_FTP_DIR="$T/ftp" CV_MAILDIR="$T/mail"
+export MONO_IOMAP=all CV_FTP_DIR="$T/ftp" CV_MAILDIR="$T/mail"
 "$@"

@@ -1,9 +1,10 @@
 // STAND-IN (zastępnik) dla System.Data.OleDb z dostawcą Visual FoxPro (VFPOLEDB.1), który istnieje
 // tylko w Windows. Kompilowany do programu, gdy budowa nie jest pod Windows (csproj). Kontener
 // .DBC wskazany przez "Data Source" jest tu plikiem bazy SQLite (schemat: stubs/vfp_tabele.sql),
-// a pracę wykonuje Mono.Data.Sqlite. Literał daty FoxPro {^...} (czytany w bieżącej kulturze)
-// staje się tekstem 'yyyy-MM-dd', a gdy zawiera godzinę inną niż północ, 'yyyy-MM-dd HH:mm:ss';
-// w takiej postaci daty są zapisane w kolumnach DATE / DATETIME.
+// a pracę wykonuje Mono.Data.Sqlite. Literał daty FoxPro {^...} (jak w FoxPro tylko w ścisłej
+// postaci rok-miesiąc-dzień; inna jest błędem przy wykonaniu) staje się tekstem 'yyyy-MM-dd', a gdy
+// zawiera godzinę inną niż północ, 'yyyy-MM-dd HH:mm:ss'; w takiej postaci daty są zapisane
+// w kolumnach DATE / DATETIME.
 // Tylko składowe, których używa program.
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -48,7 +49,7 @@ namespace System.Data.OleDb
 
         public OleDbCommand(string cmdText, OleDbConnection connection)
         {
-            sqlite = new SqliteCommand(daty_FoxPro(cmdText), connection.sqlite);
+            sqlite = new SqliteCommand(cmdText, connection.sqlite);
             Parameters = new OleDbParameterCollection(sqlite);
         }
 
@@ -56,7 +57,14 @@ namespace System.Data.OleDb
 
         public int ExecuteNonQuery()
         {
-            return sqlite.ExecuteNonQuery();
+            return Gotowe().ExecuteNonQuery();
+        }
+
+        // Literały dat zamieniane przy wykonaniu, jak błąd składni w FoxPro.
+        internal SqliteCommand Gotowe()
+        {
+            sqlite.CommandText = daty_FoxPro(sqlite.CommandText);
+            return sqlite;
         }
 
         // {^2026-12-14} -> '2026-12-14', {^2026-12-14 10:05:00} -> '2026-12-14 10:05:00'
@@ -64,7 +72,7 @@ namespace System.Data.OleDb
         {
             return Regex.Replace(sql, @"\{\^([^}]*)\}", m =>
             {
-                DateTime d = DateTime.Parse(m.Groups[1].Value, CultureInfo.CurrentCulture);
+                DateTime d = DateTime.ParseExact(m.Groups[1].Value, new[] { "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 return "'" + d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
             });
         }
@@ -94,7 +102,7 @@ namespace System.Data.OleDb
 
         public int Fill(DataTable dataTable)
         {
-            return new SqliteDataAdapter(SelectCommand.sqlite).Fill(dataTable);
+            return new SqliteDataAdapter(SelectCommand.Gotowe()).Fill(dataTable);
         }
     }
 }

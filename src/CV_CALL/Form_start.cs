@@ -656,11 +656,11 @@ namespace CV_CALL
 			//uruchom listenera
 			this.lstb_log.Items.Add("łączenie...");
             // After all_stop, th is null but ser_call is kept, so a restart creates a new thread
-            // on the same listener object.
-            if (ser_call == null || th == null)
+            // on the same listener object; so does a thread that has ended on its own.
+            if (ser_call == null || th == null || th.ThreadState == ThreadState.Stopped)
 			{
                 if (ser_call == null) this.ser_call = new AsynchronousSocketListener(this.used_IP ,this.used_port);
-                if (th == null) th = new Thread(new ThreadStart(ser_call.StartListening));  //filtruj zdarzenia, wyrzuć zdarzenia do akcji
+                if (th == null || th.ThreadState == ThreadState.Stopped) th = new Thread(new ThreadStart(ser_call.StartListening));  //filtruj zdarzenia, wyrzuć zdarzenia do akcji
 
 			}
             // A Thread can be started only once, so it is started only when it is not already
@@ -748,14 +748,14 @@ namespace CV_CALL
         /// This runs on every change of tb_num, including the formatted "123 456 789" written by
         /// update_listbox. That text has eleven characters, so the value already stored in
         /// akt_number is used. If the user types exactly nine characters, that entry replaces
-        /// akt_number.
+        /// akt_number. Any other text (cleared or being edited) starts no lookup.
         /// </summary>
         private void tb_num_TextChanged(object sender, EventArgs e)
         {
             string aknr = tb_num.Text.Trim();
 
             //9 cyfr jest obołowiązkowe
-            if (akt_number.Length != 9 && aknr.Length != 9)
+            if ((akt_number.Length != 9 || aknr.Replace(" ", "") != akt_number) && aknr.Length != 9)
                 return;
 
             //jesli wpis był recznie - wyrzucamy focus na panel
@@ -925,10 +925,8 @@ namespace CV_CALL
             dt=dt2.Clone();
             foreach (DataRow r in dt2.Rows)
             {
-                // Convert.ToInt16 throws OverflowException for codes outside -32768..32767, and
-                // that exception is not caught here. The same conversion is used for kod in
-                // make_SFK2 and for zlecenie and rok elsewhere.
-                int kd = Convert.ToInt16(r["kod"]);
+                // Codes (and order numbers elsewhere) are read as Int32, since they can pass 32767.
+                int kd = Convert.ToInt32(r["kod"]);
                 DataRow[] dr = dt.Select("kod=" + kd.ToString());
                 if (dr.Length == 0)
                 {
@@ -1016,10 +1014,9 @@ namespace CV_CALL
                     return;
 
                 OleDbDataAdapter oda = new OleDbDataAdapter();
-                // {^...} is a Visual FoxPro date literal built from ToShortDateString. The
-                // provider has to accept the machine's short-date format for this to work, and if
-                // it does not, the query fails silently and nothing is listed.
-                qr = @"SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas, zlecenie FROM schedul WHERE data>{^" + dt.ToShortDateString() + @"} AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
+                // {^yyyy-MM-dd} is Visual FoxPro's strict date literal, whatever the machine's
+                // short-date format.
+                qr = @"SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas, zlecenie FROM schedul WHERE data>{^" + dt.ToString("yyyy-MM-dd") + @"} AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
                 try
                 {
                     OleDbCommand occ = new OleDbCommand(qr, conn);
@@ -1050,7 +1047,7 @@ namespace CV_CALL
                             // godzina form a valid timestamp, and a row that fails is skipped by
                             // the catch.
                             Convert.ToDateTime(qr);
-                            int xrc = Convert.ToInt16(r["zlecenie"]);
+                            int xrc = Convert.ToInt32(r["zlecenie"]);
                             // Empty vehicle markings and an order number of zero are shown as
                             // empty fields, not as "pojazd:" or "zlecenie: 0".
                             qr = qr + " " + opr + " " + ktk + ", " + (oznaczenie.Length == 0 ? "" : "pojazd: " + oznaczenie.Trim()) + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
@@ -1063,7 +1060,7 @@ namespace CV_CALL
 
                 #region faktury
                 oda = new OleDbDataAdapter();
-                qr = @"SELECT data, faktura, rok, opis, opis_dod, wartosc, zal_kwt, zaplacono, doplata, zlecenie FROM faktury WHERE data>{^" + dt.ToShortDateString() + @"} AND nabywca=" + kd.ToString() + @" ORDER BY data";
+                qr = @"SELECT data, faktura, rok, opis, opis_dod, wartosc, zal_kwt, zaplacono, doplata, zlecenie FROM faktury WHERE data>{^" + dt.ToString("yyyy-MM-dd") + @"} AND nabywca=" + kd.ToString() + @" ORDER BY data";
                 // dt2 is reused across the three queries. Clear removes its rows, and the columns
                 // left from the previous query stay in the table alongside the new ones.
                 dt2.Clear();
@@ -1094,7 +1091,7 @@ namespace CV_CALL
                         int xrc;
                         try
                         {
-                            xrc = Convert.ToInt16(r["zlecenie"]);
+                            xrc = Convert.ToInt32(r["zlecenie"]);
                         }
                         catch
                         {
@@ -1128,7 +1125,7 @@ namespace CV_CALL
 
                 #region crm
                 oda = new OleDbDataAdapter();
-                qr = @"SELECT termin, termin_g, status, prac_opis, kat_opis, osoba, tel_osoba, tresc, zlecenie FROM crm WHERE termin>{^" + dt.ToShortDateString() + @"} AND kontrahent=" + kd.ToString() + @" ORDER BY termin, termin_g";
+                qr = @"SELECT termin, termin_g, status, prac_opis, kat_opis, osoba, tel_osoba, tresc, zlecenie FROM crm WHERE termin>{^" + dt.ToString("yyyy-MM-dd") + @"} AND kontrahent=" + kd.ToString() + @" ORDER BY termin, termin_g";
                 dt2.Clear();
                 try
                 {
@@ -1152,7 +1149,7 @@ namespace CV_CALL
                         int xrc;
                         try
                         {
-                            xrc = Convert.ToInt16(r["zlecenie"]);
+                            xrc = Convert.ToInt32(r["zlecenie"]);
                         }
                         catch { xrc = 0; }
                         string st = r["status"].ToString();
@@ -1208,7 +1205,7 @@ namespace CV_CALL
 
                 #region faktury
                 oda = new OleDbDataAdapter();
-                qr = @"SELECT data, faktura, rok, opis, opis_dod, wartosc, zal_kwt, zaplacono, doplata FROM faktury WHERE data>{^" + dt.ToShortDateString() + @"} AND nabywca=" + kd.ToString() + @" ORDER BY data";
+                qr = @"SELECT data, faktura, rok, opis, opis_dod, wartosc, zal_kwt, zaplacono, doplata FROM faktury WHERE data>{^" + dt.ToString("yyyy-MM-dd") + @"} AND nabywca=" + kd.ToString() + @" ORDER BY data";
                 dt2.Clear();
                 try
                 {
@@ -1254,7 +1251,7 @@ namespace CV_CALL
                 #region crm
                 oda = new OleDbDataAdapter();
 
-                qr = @"SELECT termin, termin_g, status, prac_opis, kat_opis, osoba, tel_osoba, tresc, zlecenie FROM crm WHERE termin>{^" + dt.ToShortDateString() + @"} AND kontrahent=" + kd.ToString() + @" ORDER BY termin, termin_g";
+                qr = @"SELECT termin, termin_g, status, prac_opis, kat_opis, osoba, tel_osoba, tresc, zlecenie FROM crm WHERE termin>{^" + dt.ToString("yyyy-MM-dd") + @"} AND kontrahent=" + kd.ToString() + @" ORDER BY termin, termin_g";
                 dt2.Clear();
                 try
                 {
@@ -1279,7 +1276,7 @@ namespace CV_CALL
                         int xrc;
                         try
                         {
-                            xrc = Convert.ToInt16(r["zlecenie"]);
+                            xrc = Convert.ToInt32(r["zlecenie"]);
                         }
                         catch { xrc = 0; }
                         string st = r["status"].ToString();
@@ -1338,7 +1335,7 @@ namespace CV_CALL
                 oda = new OleDbDataAdapter();
                 // The SFK schedule has no person or phone columns, so only the description and the
                 // order number are shown.
-                cmd = @"SELECT data, godzina, oznaczenie, opis, czas, zlecenie FROM schedul WHERE data>{^" + dt.ToShortDateString() + @"} AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
+                cmd = @"SELECT data, godzina, oznaczenie, opis, czas, zlecenie FROM schedul WHERE data>{^" + dt.ToString("yyyy-MM-dd") + @"} AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
                 dt2.Clear();
                 try
                 {
@@ -1363,7 +1360,7 @@ namespace CV_CALL
                             string hc = r["godzina"].ToString();
                             DateTime dta2 = Convert.ToDateTime(r["data"]);
                             qr = dta2.ToShortDateString() + " " + hc + ":00";
-                            int xrc = Convert.ToInt16(r["zlecenie"]);
+                            int xrc = Convert.ToInt32(r["zlecenie"]);
                             qr = qr + " " + opr + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
                             AppendText(rtb0, qr, Color.Black, Color.White);
                         }
@@ -1376,7 +1373,7 @@ namespace CV_CALL
                 oda = new OleDbDataAdapter();
                 // Services are joined to their orders so that they can be filtered by the order's
                 // client and by registration time in the window.
-                cmd = @"SELECT o.time_rej, z.zlecenie, z.status, o.kod, o.nazwa, o.ilosc FROM zlc_oper AS o JOIN zlecenia AS z ON z.zlecenie=o.zlecenie WHERE o.time_rej>{^" + dt.ToShortDateString() + @"} AND z.klient=" + kd.ToString() + @" ORDER BY o.time_rej";
+                cmd = @"SELECT o.time_rej, z.zlecenie, z.status, o.kod, o.nazwa, o.ilosc FROM zlc_oper AS o JOIN zlecenia AS z ON z.zlecenie=o.zlecenie WHERE o.time_rej>{^" + dt.ToString("yyyy-MM-dd") + @"} AND z.klient=" + kd.ToString() + @" ORDER BY o.time_rej";
                 dt2.Clear();
                 try
                 {
@@ -1398,7 +1395,7 @@ namespace CV_CALL
                         {
                             DateTime dta2 = Convert.ToDateTime(r["time_rej"]);
                             qr = dta2.ToShortDateString();
-                            int xrc = Convert.ToInt16(r["zlecenie"]);
+                            int xrc = Convert.ToInt32(r["zlecenie"]);
                             f1 = r["nazwa"].ToString().Trim();
                             dta = qr + ", zlecenie: " + xrc.ToString() + ", " + f1 + "\n";
                             AppendText(rtb0, dta, Color.Black, Color.White);
@@ -1488,16 +1485,16 @@ namespace CV_CALL
                 for (int rr = 0; rr < dta.Rows.Count; rr++)
                 {
                     DataRow r = dta.Rows[rr];
-                    int kd = Convert.ToInt16(r["kod"]);
+                    int kd = Convert.ToInt32(r["kod"]);
 
                     qr = r["imie"].ToString().Trim() + " " + r["nazwisko"].ToString().Trim() + " " + r["komorka"].ToString().Trim() + "\n\n";
                     AppendText(rtb_tb[nr], qr, Color.Black, Color.White);
 
                     #region grafik
 
-                    // The date is passed as a culture-formatted string literal, so the comparison
-                    // depends on the server accepting the local short-date format.
-                    cmd2 = @"SELECT data, godzina, oznaczenie, opis, czas, zlecenie FROM SFK_S_" + (nr + 1).ToString() + " WHERE data>'" + dt.ToShortDateString() + @"' AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
+                    // The date is passed as a yyyy-MM-dd string literal, which the server compares
+                    // as a date whatever the local short-date format.
+                    cmd2 = @"SELECT data, godzina, oznaczenie, opis, czas, zlecenie FROM SFK_S_" + (nr + 1).ToString() + " WHERE data>'" + dt.ToString("yyyy-MM-dd") + @"' AND klient=" + kd.ToString() + @" ORDER BY data, godzina";
                     comm = new MySql.Data.MySqlClient.MySqlCommand(cmd2, conn);
                     oda.SelectCommand = comm;
                     dt2.Clear();
@@ -1521,7 +1518,7 @@ namespace CV_CALL
                                 string hc = r2["godzina"].ToString();
                                 DateTime dta2 = Convert.ToDateTime(r2["data"]);
                                 qr = dta2.ToShortDateString() + " " + hc + ":00";
-                                int xrc = Convert.ToInt16(r2["zlecenie"]);
+                                int xrc = Convert.ToInt32(r2["zlecenie"]);
                                 qr = qr + " " + opr + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
                                 AppendText(rtb_tb[nr], qr, Color.Black, Color.White);
                             }
@@ -1532,7 +1529,7 @@ namespace CV_CALL
 
                     #region wykonane usługi
                     
-                    cmd2 = @"SELECT time_rej, zlecenie, klient, kli_opis, kod, nazwa, ilosc, prac_opis FROM SFK_O_" + (nr + 1).ToString() + " WHERE time_rej>'" + dt.ToShortDateString() + @"' AND klient=" + kd.ToString() + @" ORDER BY time_rej";
+                    cmd2 = @"SELECT time_rej, zlecenie, klient, kli_opis, kod, nazwa, ilosc, prac_opis FROM SFK_O_" + (nr + 1).ToString() + " WHERE time_rej>'" + dt.ToString("yyyy-MM-dd") + @"' AND klient=" + kd.ToString() + @" ORDER BY time_rej";
                     comm = new MySql.Data.MySqlClient.MySqlCommand(cmd2, conn);
                     oda.SelectCommand = comm;
                     dt2.Clear();
@@ -1553,7 +1550,7 @@ namespace CV_CALL
                             {
                                 DateTime dta2 = Convert.ToDateTime(r2["time_rej"]);
                                 qr = dta2.ToShortDateString();
-                                int xrc = Convert.ToInt16(r2["zlecenie"]);
+                                int xrc = Convert.ToInt32(r2["zlecenie"]);
                                 decimal ii = Convert.ToDecimal(r2["ilosc"]);
                                 string f1 = r2["nazwa"].ToString().Trim();
                                 string pr = r2["prac_opis"].ToString().Trim();

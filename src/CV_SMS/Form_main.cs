@@ -123,12 +123,14 @@ namespace CV_SMS
             {
                 br_opis = t_par.Rows[0]["br_nadawca"].ToString();
             }
-            // An empty sender address opens the settings dialog and then closes this form.
+            // An empty sender address opens the settings dialog and then, as with a missing licence,
+            // sets czy_close so that the Activated handler closes this form.
             if (br_opis.Length == 0)
             {
                 Form fmdp3 = new set_par(t_par, user);
                 fmdp3.ShowDialog();
-                Close();               
+                czy_close = true;
+                return;
             }
             // - - -
             // zaladowanie telefonow / bramki SMS do listy i wyswietlenie
@@ -346,7 +348,11 @@ namespace CV_SMS
                     if (dr_a != DialogResult.Yes) return;
                 }
                 // - - -
-                fs.FtpUp(plk_fiz, plk_FTP);
+                if (fs.FtpUp(plk_fiz, plk_FTP) != 0)
+                {
+                    MessageBox.Show(fs.last_err, "Nie udało się wysłać listy na serwer FTP...");
+                    return;
+                }
                 // - - -
                 FileInfo TheFile = new FileInfo(plk_fiz);
                 StreamReader sw = TheFile.OpenText();
@@ -364,7 +370,9 @@ namespace CV_SMS
                 // - - - 
                 one_mail w = new one_mail();
                 w.subject = r["telefon"].ToString();
-                w.body = r["tresc"].ToString() ;
+                w.body = r["tresc"].ToString();
+                // The footer follows a non-empty text; an empty text is still refused in send_mail.
+                if (w.body.Length != 0) w.body += " \n" + r["stopka"].ToString();
                 // The button caption shows the number being sent, and Refresh repaints it at once
                 // because this loop runs on the UI thread.
                 bt_gen.Text = w.subject;
@@ -438,6 +446,8 @@ namespace CV_SMS
             {
                 MessageBox.Show("Nie udało się wysłać: " + em.subject + ", o treści: " + em.body);
             }
+            mail.Dispose();
+            client.Dispose();
         }        
         #endregion
         // --------------------------------------------        

@@ -319,8 +319,8 @@ namespace CV_SMS
         /// <summary>
         /// Builds showroom visit reminders for the given day from the schedule joined to client
         /// phone numbers. It replaces the contents of t_sms, saves the list to lista_sms.xml and
-        /// closes the form. It returns without writing anything when the container file is missing
-        /// or the connection is not open.
+        /// closes the form. It returns without writing anything when the container file is missing,
+        /// the connection is not open or the schedule cannot be read (the error is shown).
         /// </summary>
         private void make_SFK(DateTime dt)
         {
@@ -346,7 +346,7 @@ namespace CV_SMS
 
                     zap = "SELECT s.data, s.godzina, s.klient, s.kln_opis, s.opis, s.czas, s.time_sks, k.komorka ";
                     zap += "FROM schedul AS s JOIN klienci AS k ON s.klient=k.kod ";
-                    zap += "WHERE s.data={^" + dt.ToShortDateString() + "} ";
+                    zap += "WHERE s.data={^" + dt.ToString("yyyy-MM-dd") + "} ";
                     zap += "ORDER BY s.klient, s.godzina";
 
                     try
@@ -354,7 +354,11 @@ namespace CV_SMS
                         OleDbCommand selectCommand = new OleDbCommand(zap, oleDbConnection);
                         da.SelectCommand = selectCommand; da.Fill(gra_SFK);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, "Nie udało się odczytać grafiku...");
+                        return;
+                    }
                     finally
                     {
                         oleDbConnection.Close();
@@ -498,14 +502,18 @@ namespace CV_SMS
  
                     // Sorting by hour means de-duplication keeps each number's earliest visit of
                     // the day.
-                    zap = "SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas FROM schedul WHERE data={^" + dt.ToShortDateString() + "} ORDER BY godzina";
+                    zap = "SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas FROM schedul WHERE data={^" + dt.ToString("yyyy-MM-dd") + "} ORDER BY godzina";
 
                     try
                     {
                         OleDbCommand selectCommand = new OleDbCommand(zap, oleDbConnection);
                         da.SelectCommand = selectCommand; da.Fill(gra_SRV);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, "Nie udało się odczytać grafiku...");
+                        return;
+                    }
                     finally
                     {
                         oleDbConnection.Close();
@@ -613,14 +621,18 @@ namespace CV_SMS
 
                     oleDbConnection.Open(); if (oleDbConnection.State != ConnectionState.Open) { return; }
  
-                    zap = "SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas FROM schedul WHERE data={^" + dt.ToShortDateString() + "} ORDER BY godzina";
+                    zap = "SELECT data, godzina, oznaczenie, osoba, tel_osoba, czas FROM schedul WHERE data={^" + dt.ToString("yyyy-MM-dd") + "} ORDER BY godzina";
 
                     try
                     {
                         OleDbCommand selectCommand = new OleDbCommand(zap, oleDbConnection);
                         da.SelectCommand = selectCommand; da.Fill(gra_SPS);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, "Nie udało się odczytać grafiku...");
+                        return;
+                    }
                     finally
                     {
                         oleDbConnection.Close();
@@ -750,7 +762,7 @@ namespace CV_SMS
                    // the last month, are not blocked, and were marked ready after the last
                    // recorded send. Once sms_sent is stamped below, an order only comes back if
                    // sms_ready moves past it again.
-                   zap += "WHERE sms_ready>{^" + dt.ToString() + "} AND data>={^" + data_od.Date.ToShortDateString() + "} AND sms_blok<>'T' AND sms_ready>sms_sent ";
+                   zap += "WHERE sms_ready>{^" + dt.ToString("yyyy-MM-dd HH:mm:ss") + "} AND data>={^" + data_od.Date.ToString("yyyy-MM-dd") + "} AND sms_blok<>'T' AND sms_ready>sms_sent ";
                    zap += "ORDER BY data";
 
                     OleDbCommand selectCommand = new OleDbCommand(zap, oleDbConnection);
@@ -760,7 +772,12 @@ namespace CV_SMS
                     {
                         da.Fill(gra_MGZ);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        oleDbConnection.Close();
+                        MessageBox.Show(ex.Message, "Nie udało się odczytać zamówień...");
+                        return;
+                    }
 
 // grafik zaczytalem
 
@@ -851,7 +868,7 @@ namespace CV_SMS
                             // godzina key. This step runs before de-duplication, so orders whose
                             // messages are later dropped as duplicate numbers are still stamped as
                             // sent.
-                            zap = "UPDATE zam_arco SET sms_sent={^" + DateTime.Now.ToString() + "} WHERE magazyn=" + mgz.ToString() + " AND num_ewid=" + num.ToString() + " AND data={^" + data.ToString() + "} AND godzina=?";
+                            zap = "UPDATE zam_arco SET sms_sent={^" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "} WHERE magazyn=" + mgz.ToString() + " AND num_ewid=" + num.ToString() + " AND data={^" + data.ToString("yyyy-MM-dd HH:mm:ss") + "} AND godzina=?";
 
                             OleDbCommand oleDbCommand = new OleDbCommand(zap, oleDbConnection);
                             // godzina is bound to the positional ? placeholder. OleDb matches

@@ -320,7 +320,7 @@ namespace CV_SMS
                     // dialog stays open and nothing is written.
                     if (jeden_tekst_t.Length + akt_dl > MAX_SMS)
                     {
-                        MessageBox.Show("Długość pojedyńczego SMS-a w przypadku 'taki sam do wszystkich' jest ograniczona do MAX_SMS znaków...","Twój SMS ma znaków: "+(jeden_tekst_t.Length + akt_dl).ToString());
+                        MessageBox.Show("Długość pojedyńczego SMS-a w przypadku 'taki sam do wszystkich' jest ograniczona do " + MAX_SMS + " znaków...","Twój SMS ma znaków: "+(jeden_tekst_t.Length + akt_dl).ToString());
                         return;
                     }
                 }

@@ -25,7 +25,7 @@ namespace CV_SMS
       string lcFile;
       string[] lcDir;
       lcFile = pth; // maska plików ściąganych z FTP;
-      lcDir = Directory.GetFiles(lcFile);
+      lcDir = Directory.GetFiles(Path.GetDirectoryName(lcFile), Path.GetFileName(lcFile));
       return lcDir;
       // podaj listę plików lokalnych: jak "c:\\aaa\\*.*" 
       // zwraca tablicę z nazwami plików
@@ -95,6 +95,7 @@ namespace CV_SMS
       try
       {
         response = (FtpWebResponse)ftp1.GetResponse();
+        response.Close();
       }
       catch (WebException we)
       {
@@ -136,10 +137,13 @@ namespace CV_SMS
       {
         FtpWebResponse rr;
         rr = ((FtpWebResponse)we.Response);
-        if (rr.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable) //Error occurred; this means the file was not uploaded
+        if (rr != null && rr.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable) //Error occurred; this means the file was not uploaded
         {
           return false;
         }
+        // any other failure (no answer, refused login): the file cannot be confirmed
+        this.last_err = we.ToString();
+        return false;
       }
       return true; //No error occurred; this means the file was uploaded
     }
@@ -151,7 +155,7 @@ namespace CV_SMS
       // splk to plik na FTP:  "cos.txt" (bez lciezki) stąd wezmę plik
       // tplk to jego miejsce na dysku "c:\\aaa\\cos.txt"
 
-      FileStream outputStream;
+      FileStream outputStream = null;
 
       string lcFTP;
       string lcUser;
@@ -187,10 +191,12 @@ namespace CV_SMS
 
         outputStream.Close();
         respStream.Close();
+        response1.Close();
         if (jj == 0 && File.Exists(tplk)) return 666;
       }
       catch (WebException we)
       {
+        if (outputStream != null) outputStream.Close();
         this.last_err = we.ToString();
         return 0;
       }
@@ -201,6 +207,7 @@ namespace CV_SMS
       // Upload the file to the FTP (local to FTP)
       // splk - to plik lokalny:  "c:\\aaa\\test.txt"
       // tplk - to plik na FTP (lacznie ze sciezka):: "files\\test.txt"
+      // zwraca 0 gdy ok; -1 gdy serwer nie przyjął połączenia (opis w last_err)
 
       string lcFTP;
       string lcUser;
@@ -222,7 +229,9 @@ namespace CV_SMS
       int bufferSize = 2048;
       byte[] buffer = new byte[bufferSize];
       // ladowanie pliku i strumien transferu
-      Stream uploadStream = ftp1.GetRequestStream();
+      Stream uploadStream;
+      try { uploadStream = ftp1.GetRequestStream(); }
+      catch (WebException we) { originalFile.Close(); this.last_err = we.ToString(); return -1; }
       // ladowanie strumienia
 
       // instrukcja zwraca ilość wczytanych bajtow

@@ -82,7 +82,7 @@ namespace CV_CALL.Tests
                 Pomoc.Pole<CheckBox>(o, "ch_del").Checked = filtry;
                 Pomoc.Pole<CheckBox>(o, "ch_dubel").Checked = filtry;
                 Pomoc.Klik(o, "bt_ok_Click");
-                if (akcja == null) Pomoc.Klik(o, "bt_end_Click");
+                if (akcja == null || o.Visible) Pomoc.Klik(o, "bt_end_Click");
             }, odpowiedzi))
             {
                 Pomoc.Klik(f, "bt_aut_Click");
@@ -128,6 +128,15 @@ namespace CV_CALL.Tests
 
             Planowe(f, "rb4", true);
             Assert.Equal(new[] { "700100200 Przypominamy o jeździe testowej zaplanowanej na: " + dzien + ", na godzinę: 15:00" }, Telefony(Pomoc.Lista("lista_sms.xml")));
+
+            // grafik nie do odczytania (brak kolumny): błąd pokazany, poprzednia lista zostaje
+            string przed = File.ReadAllText("lista_sms.xml");
+            foreach (string[] k in new[] { new[] { sfk, "SFK.DBC", "rb1" }, new[] { srv, "SRV.DBC", "rb3" }, new[] { sps, "SPS.DBC", "rb4" } })
+            {
+                Pomoc.Sql(k[0], k[1], "DROP TABLE schedul; CREATE TABLE schedul (data DATE)");
+                Assert.Equal("Nie udało się odczytać grafiku...", Planowe(f, k[2], true).Tytuly.Single());
+                Assert.Equal(przed, File.ReadAllText("lista_sms.xml"));
+            }
             f.Close();
         }
 
@@ -155,6 +164,12 @@ namespace CV_CALL.Tests
             // sms_sent ostemplowane: drugie przygotowanie nie znajduje już tych zamówień
             Assert.StartsWith("Nie znaleziono zamówień", Planowe(f, "rb2", true).Teksty.Single());
             Assert.Empty(Telefony(Pomoc.Lista("lista_sms.xml")));
+
+            // zamówienia nie do odczytania: błąd pokazany, lista bez zmian
+            File.WriteAllText("lista_sms.xml", "<lista_sms />");
+            Pomoc.Sql(mgz, "MGZ.DBC", "DROP TABLE zam_arco; CREATE TABLE zam_arco (data DATE)");
+            Assert.Equal("Nie udało się odczytać zamówień...", Planowe(f, "rb2", true).Tytuly.Single());
+            Assert.Equal("<lista_sms />", File.ReadAllText("lista_sms.xml"));
             f.Close();
         }
     }

@@ -28,6 +28,12 @@ namespace CV_CALL.Tests
                 Assert.Equal("601234567", Clipboard.GetText());
                 Assert.StartsWith("Numer telefonu: 601234567, dostępne źródła danych: brak", Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb0")));
 
+                // numer poprawiany ręcznie: bez wyszukiwania, dopóki nie ma dziewięciu cyfr
+                RichTextBox rtb0 = Pomoc.Pole<RichTextBox>(f, "rtb0");
+                rtb0.Clear();
+                tb_num.Text = "601 234 56";
+                Assert.Equal("", rtb0.Text);
+
                 // wpisanie dziewięciu cyfr też uruchamia wyszukiwanie
                 tb_num.Text = "500111222";
                 Assert.StartsWith("Numer telefonu: 500111222", Pomoc.Tekst(Pomoc.Pole<RichTextBox>(f, "rtb0")));

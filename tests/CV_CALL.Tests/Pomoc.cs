@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -19,9 +20,10 @@ namespace CV_CALL.Tests
     {
         const BindingFlags WSZYSTKO = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
-        // Własny, nowy folder testu jako folder roboczy programu.
+        // Własny, nowy folder testu jako folder roboczy programu; kultura firmy (pl-PL, daty 13.12.2026).
         public static string Folder()
         {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("pl-PL");
             string d = Path.Combine(Path.GetTempPath(), "cv_call_test_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(d);
             Directory.SetCurrentDirectory(d);

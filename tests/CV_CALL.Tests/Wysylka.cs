@@ -58,6 +58,10 @@ namespace CV_CALL.Tests
             Assert.Equal(pierwsza, File.ReadAllText(na_serwerze));
             Assert.Equal(new[] { "Czy na pewno nadpisać listę wysłanych wcześniej SMS-ów?", "Lista została wysłana..." }, Generuj(f, DialogResult.Yes).Teksty);
             Assert.Equal(2, Pomoc.Lista(na_serwerze).Rows.Count);
+
+            // serwer FTP nie odpowiada: błąd pokazany, bez wyjątku
+            Pomoc.Ustaw(f, "glob_host", "127.0.0.1:1");
+            Assert.Equal("Nie udało się wysłać listy na serwer FTP...", Generuj(f).Tytuly.Single());
             f.Close();
         }
 
@@ -77,15 +81,22 @@ namespace CV_CALL.Tests
             t_sms.Rows.Add(null, "603111224", "Ola", "Wizyta w piatek", "", DateTime.Now);
             Assert.Equal("Niestety, maila bez tematu i treści wysłać nie mogę...", Generuj(f).Teksty.Single());
             Assert.Equal("Zakończono!", Pomoc.Pole<Button>(f, "bt_gen").Text);
+            string stopka = Pomoc.Pole<TextBox>(f, "tb1").Text.Trim() + " \n" + Pomoc.Pole<TextBox>(f, "tb2").Text.Trim();
             f.Close();
 
             string[] maile = Directory.GetFiles(Path.Combine(Environment.GetEnvironmentVariable("CV_MAILDIR"), "new")).Select(File.ReadAllText).Where(m => m.Contains("Subject: 60311122")).ToArray();
             Assert.Equal(2, maile.Length);
             string jan = maile.Single(m => m.Contains("Subject: 603111222"));
-            Assert.Contains("Wizyta jutro o 10:00", jan);
+            Assert.Equal("Wizyta jutro o 10:00 \n" + stopka, Tresc(jan));
             Assert.Contains("X-MailFrom: biuro@firma.example", jan);
             Assert.Contains("X-RcptTo: sms@bramka.example, kopia@bramka.example", jan);
-            Assert.Contains("Wizyta w piatek", maile.Single(m => m.Contains("Subject: 603111224")));
+            Assert.Equal("Wizyta w piatek \n" + stopka, Tresc(maile.Single(m => m.Contains("Subject: 603111224"))));
+        }
+
+        // Treść maila: base64, bo stopka ma polskie znaki.
+        static string Tresc(string mail)
+        {
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\n\n") + 2)));
         }
 
         [Fact]
@@ -101,7 +112,7 @@ namespace CV_CALL.Tests
             Assert.Contains("pomoc.txt", fs.FtpDir());
             Assert.Equal(5000, fs.FtpDown("pomoc.txt", Path.Combine(d, "pobrany.txt")));
             Assert.Equal(File.ReadAllText("pomoc.txt"), File.ReadAllText("pobrany.txt"));
-            Assert.Equal(new[] { "pobrany.txt", "pomoc.txt" }, fs.LocDir(d).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal(new[] { "pobrany.txt", "pomoc.txt" }, fs.LocDir(Path.Combine(d, "*.txt")).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Equal(0, fs.FtpDel("pomoc.txt"));
             Assert.DoesNotContain("pomoc.txt", fs.FtpDir());
             Assert.Equal(-1, fs.FtpDel("pomoc.txt"));

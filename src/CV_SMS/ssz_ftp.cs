@@ -132,6 +132,7 @@ namespace CV_SMS
       try
       {
         response = (FtpWebResponse)ftp1.GetResponse();
+        response.Close();
       }
       catch (WebException we)
       {

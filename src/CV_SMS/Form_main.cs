@@ -159,8 +159,7 @@ namespace CV_SMS
             {                
                 tel_imei = tel[i,2];
                 tel_opis = tel[i,3];
-                string equ = si;
-                si = equ + (i + 1).ToString() + ".\n" + tel_imei + "\n" + tel_opis + "\n";
+                si += (i + 1).ToString() + ".\n" + tel_imei + "\n" + tel_opis + "\n";
                 // - - - 
                 ap = new Telefon();
                 ap.numer = tel_imei;
@@ -326,7 +325,7 @@ namespace CV_SMS
                 t_sms.Rows[i]["stopka"] = stop_nowa;
             }
             // - - - - - - - -
-            if (telefon != "BRAMKA")
+            if (telefon != br_name)
             {
                 string plk_fiz = telefon + "_lista_sms.xml";
                 t_sms.WriteXml(plk_fiz);
@@ -414,9 +413,8 @@ namespace CV_SMS
                 return;
             }
             // - - - - - - - - -            
-            string SMTP = smtp; // smtp
             // - - - - -
-            SmtpClient client = new SmtpClient(SMTP);
+            SmtpClient client = new SmtpClient(smtp);
             client.Port = s_port;
             client.Timeout = 100000;
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
@@ -547,9 +545,8 @@ namespace CV_SMS
         #region *** WYJSCIE AWARYJNE ***
         private void Form_main_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Key code 27 is Escape; KeyPreview is on, so the form sees it whichever control has
-            // focus.
-            if ((int)e.KeyChar == 27) Close();
+            // KeyPreview is on, so the form sees Escape whichever control has focus.
+            if (e.KeyChar == (char)Keys.Escape) Close();
         }
         #endregion        
     }

@@ -276,7 +276,7 @@ namespace CV_SMS
         {
             bool is_ok = false;
 
-            for (int x = 0; x < 4; x++ )
+            for (int x = 0; x < lista_rb.Length; x++ )
             {
                 if (lista_rb[x].Checked) { is_ok = true; }
             }
@@ -947,9 +947,9 @@ namespace CV_SMS
 
         private void imp_aut_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Pressing Escape (0x1B) closes the form. KeyPreview lets this key reach the form even
-            // while a child control has focus.
-            if ((int)e.KeyChar == 0x1B) { this.Close(); }
+            // Pressing Escape closes the form. KeyPreview lets this key reach the form even while a
+            // child control has focus.
+            if (e.KeyChar == (char)Keys.Escape) { this.Close(); }
         }
     }
 }

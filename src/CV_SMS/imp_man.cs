@@ -339,15 +339,15 @@ namespace CV_SMS
                     sns = trans_9(numery[iter_w]);
                     if (sns.Trim().Length==9)
                     {
-                        bool del = true;
+                        bool is_ok = true;
                         // The first three of the nine digits form the prefix checked against 500.
                         // A prefix of 499 is dropped when ch_del is checked, and 500 is kept.
                         int sns_i = Convert.ToInt16(sns.Substring(0,3));
                         if (ch_del.Checked==true && sns_i<500)
                         {
-                            del=false;
+                            is_ok=false;
                         }
-                        if (del)
+                        if (is_ok)
                         {
 	                        DataRow row = t_sms.NewRow();
 	                        row["telefon"] = sns;
@@ -376,26 +376,26 @@ namespace CV_SMS
                     // Clone copies only the columns. Rows are copied in order and a number already
                     // present is skipped, so the first occurrence of each number wins along with
                     // its content.
-                    DataTable before = t_sms.Clone(); // kopiuje strukturę
+                    DataTable t_pmc = t_sms.Clone(); // kopiuje strukturę
                     for (int i = 0; i < t_sms.Rows.Count; i++)
                     {
                         DataRow sourceRow = t_sms.Rows[i]; // "źródłowy wiersz"
-                        string f_username = sourceRow["telefon"].ToString();
+                        string tl = sourceRow["telefon"].ToString();
                         DataRow[] foundRows;
-                        foundRows = before.Select("telefon='"+f_username+"'");
+                        foundRows = t_pmc.Select("telefon='"+tl+"'");
                         if (foundRows.Length==0)
                         {
-                            DataRow row = before.NewRow();
-                            for (int j = 0; j < before.Columns.Count; j++)
+                            DataRow row = t_pmc.NewRow();
+                            for (int j = 0; j < t_pmc.Columns.Count; j++)
                             {
                                 row[j] = sourceRow[j];
                             }
-                            before.Rows.Add(row);
+                            t_pmc.Rows.Add(row);
                         }
                     }
                     // From here the field refers to the deduplicated copy. The table passed to the
                     // constructor keeps every row added above.
-                    t_sms=before;
+                    t_sms=t_pmc;
                 }
                 string path = @"lista_sms.xml";
                 t_sms.WriteXml(path);

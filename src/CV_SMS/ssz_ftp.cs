@@ -56,7 +56,7 @@ namespace CV_SMS
         lresp = reader.ReadToEnd();
         reader.Close();
         responseDirectory.Close();
-        lcFile = lresp.ToString();
+        lcFile = lresp;
       }
       catch (WebException we)
       {

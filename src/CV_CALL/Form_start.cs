@@ -52,7 +52,7 @@ namespace CV_CALL
             stcb = new SetTextCallBack(update_listbox);
             stcb("");
             // Any akt_odz other than 1 or 2 shows the third branch name.
-            this.Text = "CV_CALL v." + wer + " (" + this.used_IP.ToString() + ")  Oddział nr: " + this.akt_odz.ToString() + " (" + (akt_odz == 1 ? name_odz1 : akt_odz == 2 ? name_odz2 : name_odz3).Trim()+")"; ;
+            this.Text = "CV_CALL v." + wer + " (" + this.used_IP.ToString() + ")  Oddział nr: " + this.akt_odz.ToString() + " (" + (akt_odz == 1 ? name_odz1 : akt_odz == 2 ? name_odz2 : name_odz3).Trim()+")";
             //------------- wczytaj plik opcji
             string plik_param = "cv_sms.ssz";
             // Options are read from cv_sms.ssz by position. The indices used below, up to 38, must
@@ -393,8 +393,8 @@ namespace CV_CALL
             this.Controls.Add(this.bt_start);
             this.Name = "Form_start";
             this.Text = "CV_CALL (monitoring telefonów przychodzących, wysyłanie SMS-ów)";
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form_start_FormClosed);
+            this.Load += new System.EventHandler(this.Form_start_Load);
             this.gb1.ResumeLayout(false);
             this.spc1.Panel1.ResumeLayout(false);
             this.spc1.Panel2.ResumeLayout(false);
@@ -411,7 +411,7 @@ namespace CV_CALL
 
         #endregion
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void Form_start_Load(object sender, EventArgs e)
         {
             start_listen();
         }
@@ -676,7 +676,7 @@ namespace CV_CALL
             all_stop();
 		}
 
-		private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+		private void Form_start_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			//okno zamykane - wyłączamy wszystkie wątki i wyłączamy program
 			all_stop();
@@ -796,7 +796,7 @@ namespace CV_CALL
             }
 
             int kd = 0;
-            string kkk;
+            string komorka;
             // A number can match several clients, and each one gets its own block ending with the
             // KONIEC line.
             for (int nr_ktr = 0; nr_ktr < kontr.Rows.Count; nr_ktr++)  //może być wielu wynikow dla numeru
@@ -805,14 +805,14 @@ namespace CV_CALL
                 kd = Int32.Parse(r["kod"].ToString());
                 if (is_SFK)
                 {
-                    kkk = r["komorka"].ToString().Trim();
+                    komorka = r["komorka"].ToString().Trim();
                     AppendText(rtb0, "KONTRAHET: [" + kd.ToString() + "]\n", Color.Black, Color.YellowGreen);
                     aknr = r["imie"].ToString().Trim() + " " + r["nazwisko"].ToString().Trim() + " " + r["email"].ToString().Trim() + " ";
                     AppendText(rtb0, aknr, Color.Black, Color.White);
                     // The phone is printed red only when its last nine digits, in normal order,
                     // equal the current number. A field with fewer than nine characters normalises
                     // to an empty string, so it never matches and stays black.
-                    AppendText(rtb0, kkk + "\n", trans_9(trans_9(kkk)) == akt_number ? Color.Red : Color.Black, Color.White);
+                    AppendText(rtb0, komorka + "\n", trans_9(trans_9(komorka)) == akt_number ? Color.Red : Color.Black, Color.White);
                 }
                 else
                 {
@@ -827,11 +827,11 @@ namespace CV_CALL
                     for (int i = 0; i < okont.Rows.Count; i++)
                     {
                         r = okont.Rows[i];
-                        kkk = r["komorka"].ToString().Trim();
-                        aknr = r["imie"].ToString().Trim() + " " + r["nazwisko"].ToString().Trim() + " " + kkk + " " + r["e_mail"].ToString().Trim() + "\n";
+                        komorka = r["komorka"].ToString().Trim();
+                        aknr = r["imie"].ToString().Trim() + " " + r["nazwisko"].ToString().Trim() + " " + komorka + " " + r["e_mail"].ToString().Trim() + "\n";
                         // Same red highlight rule as the SFK branch, applied to each contact
                         // person's mobile number.
-                        AppendText(rtb0, aknr, trans_9(trans_9(kkk)) == akt_number ? Color.Red : Color.Black, Color.White);
+                        AppendText(rtb0, aknr, trans_9(trans_9(komorka)) == akt_number ? Color.Red : Color.Black, Color.White);
                     }
                 }
                 AppendText(rtb0, "\n", Color.Black, Color.White);
@@ -1047,10 +1047,10 @@ namespace CV_CALL
                             // godzina form a valid timestamp, and a row that fails is skipped by
                             // the catch.
                             Convert.ToDateTime(qr);
-                            int xrc = Convert.ToInt32(r["zlecenie"]);
+                            int zlecenie = Convert.ToInt32(r["zlecenie"]);
                             // Empty vehicle markings and an order number of zero are shown as
                             // empty fields, not as "pojazd:" or "zlecenie: 0".
-                            qr = qr + " " + opr + " " + ktk + ", " + (oznaczenie.Length == 0 ? "" : "pojazd: " + oznaczenie.Trim()) + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
+                            qr = qr + " " + opr + " " + ktk + ", " + (oznaczenie.Length == 0 ? "" : "pojazd: " + oznaczenie.Trim()) + ", " + (zlecenie == 0 ? "" : "zlecenie: " + zlecenie.ToString()) + "\n";
                             AppendText(rtb0, qr, Color.Black, Color.White);
                         }
                         catch { }
@@ -1088,14 +1088,14 @@ namespace CV_CALL
                         // The year is padded to two digits, for example 5 becomes "05", giving
                         // invoice numbers like 123/05/A.
                         string ft1 = r["faktura"].ToString().Trim() + "/" + Convert.ToInt16(r["rok"]).ToString("00") + "/" + r["opis"].ToString().Trim();
-                        int xrc;
+                        int zlecenie;
                         try
                         {
-                            xrc = Convert.ToInt32(r["zlecenie"]);
+                            zlecenie = Convert.ToInt32(r["zlecenie"]);
                         }
                         catch
                         {
-                            xrc = 0;
+                            zlecenie = 0;
                         }
 
                         decimal wrt = Convert.ToDecimal(r["wartosc"]);
@@ -1107,7 +1107,7 @@ namespace CV_CALL
                         {
                             // The invoice amount shown is value minus advance, for example 1000 −
                             // 200 = "800.00".
-                            qr = " - " + dt1 + ", f-ra: " + ft1 + ", zlecenie: " + xrc + ", kwota: " + (wrt - zal).ToString("0.00") + " zł, ";
+                            qr = " - " + dt1 + ", f-ra: " + ft1 + ", zlecenie: " + zlecenie + ", kwota: " + (wrt - zal).ToString("0.00") + " zł, ";
                             AppendText(rtb0, qr, Color.Black, Color.White);
                             // Amount still due = value − advance − (paid + extra payment). For
                             // example, 1000 − 200 − (500 + 0) = 300 is shown in red. With 1000 −
@@ -1146,12 +1146,12 @@ namespace CV_CALL
                         DataRow r = dt2.Rows[i];
                         string th = Convert.ToDateTime(r["termin"]).ToShortDateString();
                         string tg = r["termin_g"].ToString();
-                        int xrc;
+                        int zlecenie;
                         try
                         {
-                            xrc = Convert.ToInt32(r["zlecenie"]);
+                            zlecenie = Convert.ToInt32(r["zlecenie"]);
                         }
-                        catch { xrc = 0; }
+                        catch { zlecenie = 0; }
                         string st = r["status"].ToString();
                         string kt = r["kat_opis"].ToString();
                         string pr = r["prac_opis"].ToString();
@@ -1162,7 +1162,7 @@ namespace CV_CALL
                         {
                             qr = " - " + th + " " + tg;
                             AppendText(rtb0, qr, Color.Blue, Color.White);
-                            qr = ", stat: " + st + ", zlecenie: " + xrc + ", prac." + pr.Trim();
+                            qr = ", stat: " + st + ", zlecenie: " + zlecenie + ", prac." + pr.Trim();
                             AppendText(rtb0, qr, Color.Black, Color.White);
                             qr = ", kontakt: " + os.Trim() + ", " + ko.Trim() + ", treść: " + tr;
                             AppendText(rtb0, qr, Color.Black, Color.White);
@@ -1273,12 +1273,12 @@ namespace CV_CALL
                         DataRow r = dt2.Rows[i];
                         string th = Convert.ToDateTime(r["termin"]).ToShortDateString();
                         string tg = r["termin_g"].ToString();
-                        int xrc;
+                        int zlecenie;
                         try
                         {
-                            xrc = Convert.ToInt32(r["zlecenie"]);
+                            zlecenie = Convert.ToInt32(r["zlecenie"]);
                         }
-                        catch { xrc = 0; }
+                        catch { zlecenie = 0; }
                         string st = r["status"].ToString();
                         string kt = r["kat_opis"].ToString();
                         string pr = r["prac_opis"].ToString();
@@ -1289,7 +1289,7 @@ namespace CV_CALL
                         {
                             qr = " - " + th + " " + tg;
                             AppendText(rtb0, qr, Color.Blue, Color.White);
-                            qr = ", stat: " + st + ", zlecenie: " + xrc + ", prac." + pr.Trim();
+                            qr = ", stat: " + st + ", zlecenie: " + zlecenie + ", prac." + pr.Trim();
                             AppendText(rtb0, qr, Color.Black, Color.White);
                             qr = ", kontakt: " + os.Trim() + ", " + ko.Trim() + ", treść: " + tr;
                             AppendText(rtb0, qr, Color.Black, Color.White);
@@ -1360,8 +1360,8 @@ namespace CV_CALL
                             string hc = r["godzina"].ToString();
                             DateTime dta2 = Convert.ToDateTime(r["data"]);
                             qr = dta2.ToShortDateString() + " " + hc + ":00";
-                            int xrc = Convert.ToInt32(r["zlecenie"]);
-                            qr = qr + " " + opr + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
+                            int zlecenie = Convert.ToInt32(r["zlecenie"]);
+                            qr = qr + " " + opr + ", " + (zlecenie == 0 ? "" : "zlecenie: " + zlecenie.ToString()) + "\n";
                             AppendText(rtb0, qr, Color.Black, Color.White);
                         }
                         catch { }
@@ -1395,9 +1395,9 @@ namespace CV_CALL
                         {
                             DateTime dta2 = Convert.ToDateTime(r["time_rej"]);
                             qr = dta2.ToShortDateString();
-                            int xrc = Convert.ToInt32(r["zlecenie"]);
+                            int zlecenie = Convert.ToInt32(r["zlecenie"]);
                             f1 = r["nazwa"].ToString().Trim();
-                            dta = qr + ", zlecenie: " + xrc.ToString() + ", " + f1 + "\n";
+                            dta = qr + ", zlecenie: " + zlecenie.ToString() + ", " + f1 + "\n";
                             AppendText(rtb0, dta, Color.Black, Color.White);
                         }
                         catch { }
@@ -1518,8 +1518,8 @@ namespace CV_CALL
                                 string hc = r2["godzina"].ToString();
                                 DateTime dta2 = Convert.ToDateTime(r2["data"]);
                                 qr = dta2.ToShortDateString() + " " + hc + ":00";
-                                int xrc = Convert.ToInt32(r2["zlecenie"]);
-                                qr = qr + " " + opr + ", " + (xrc == 0 ? "" : "zlecenie: " + xrc.ToString()) + "\n";
+                                int zlecenie = Convert.ToInt32(r2["zlecenie"]);
+                                qr = qr + " " + opr + ", " + (zlecenie == 0 ? "" : "zlecenie: " + zlecenie.ToString()) + "\n";
                                 AppendText(rtb_tb[nr], qr, Color.Black, Color.White);
                             }
                             catch { }
@@ -1550,11 +1550,11 @@ namespace CV_CALL
                             {
                                 DateTime dta2 = Convert.ToDateTime(r2["time_rej"]);
                                 qr = dta2.ToShortDateString();
-                                int xrc = Convert.ToInt32(r2["zlecenie"]);
+                                int zlecenie = Convert.ToInt32(r2["zlecenie"]);
                                 decimal ii = Convert.ToDecimal(r2["ilosc"]);
                                 string f1 = r2["nazwa"].ToString().Trim();
                                 string pr = r2["prac_opis"].ToString().Trim();
-                                qr = qr + ", zlecenie: " + xrc.ToString() + ", " + f1 + ", ilość: " + ii.ToString() + ", pracownik: " + pr + "\n";
+                                qr = qr + ", zlecenie: " + zlecenie.ToString() + ", " + f1 + ", ilość: " + ii.ToString() + ", pracownik: " + pr + "\n";
                                 AppendText(rtb_tb[nr], qr, Color.Black, Color.White);
                             }
                             catch { ; }

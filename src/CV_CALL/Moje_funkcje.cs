@@ -10,9 +10,7 @@ namespace CV_CALL
       public static void zap_linia(string pth, string plt, string tx, int tp_open)
       {
         string lcPlik;
-        char sp = Convert.ToChar(13);
-        char se = Convert.ToChar(10);
-        string scr = sp.ToString() + se.ToString();
+        string scr = "\r\n";
 
         tx = tx.Replace("{", "<").Replace("}", ">");
 
